@@ -19,7 +19,7 @@ static Display *open_display(void)
 	return display;
 }
 
-void mouse_event(long dwflags, long dx, long dy, long cbuttons, long dwExtraInfo)
+void mouse_event(unsigned int dwflags, unsigned int dx, unsigned int dy, unsigned int cbuttons, unsigned long dwExtraInfo)
 {
 	Display *d = open_display();
 	if (!d)
@@ -31,7 +31,7 @@ void mouse_event(long dwflags, long dx, long dy, long cbuttons, long dwExtraInfo
 	XFlush(d);
 }
 
-int GetAsyncKeyState(long vKey)
+int GetAsyncKeyState(int vKey)
 {
 	Display *d = open_display();
 	char keys[32];
